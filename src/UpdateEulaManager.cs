@@ -1,0 +1,132 @@
+using System;
+using System.IO;
+using Agent.LocalDalAccess.Logger;
+using Brimerel.Agent.Service.Model.Util;
+
+
+namespace Agent.LocalDalAccess
+{
+    public interface IUpdateEulaManager
+    {
+        (bool Item1, string Item2) GetIsAgentRegistered();
+        (bool Item1, string Item2) UpdateEulaDeclined();
+    }
+
+    public class UpdateEulaManager : IUpdateEulaManager
+    {
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="sysadexEnvironment"></param>
+        public UpdateEulaManager(string sysadexEnvironment)
+        {
+            // Runs before any AppendToLog, because AppendToLog writes into this EulaDalLogs folder
+            // and does not create it.
+            Log.CreateLogFolder($@"{ICAgentPaths.CloudAgentLogPath()}\EulaDalLogs");
+            InstallerEulaConstants.SysadexEnvironment = sysadexEnvironment;
+            Log.AppendToLog($@" Environment : {InstallerEulaConstants.SysadexEnvironment}");
+        }
+
+        /// <summary>
+        /// Get eula Status from Local agent DB through Eula Dal
+        /// </summary>
+        public (bool, string) GetIsAgentRegistered()
+        {
+            // Starts as true, so an existing database with a device id and no accepted EULA
+            // returns true, which means show the EULA.
+            bool isAgentRegistered = true;
+            string resultError = null;
+            try
+            {
+                // Checked first so the connection open does not create an empty database.
+                if (!File.Exists(SqLiteConnModule.DbFilename))
+                {
+                    Log.AppendToLog(
+                        $@"GetIsAgentRegistered : Db File name doesnot Exist {SqLiteConnModule.DbFilename} : Fresh installation, non-registered device - Do not pop up eula");
+                    isAgentRegistered = false;
+                }
+                else
+                {
+                    ILocalAgentDbModule localAgentDb = new LocalAgentDbModule();
+                    // If the open failed, the DAL properties are null and the next line throws.
+                    // The catch then returns true together with the error.
+                    localAgentDb?.InitializeInstance();
+
+                    var eulaAccepted = localAgentDb.EulaAcceptanceDal.GetByKey(InstallerEulaConstants.EulaAccepted).Value;
+                    Log.AppendToLog($@"Current Eula Value from Db isEulaAccepted : {eulaAccepted} ");
+
+                    // instrument registration only go through when instrument was manual registered, so device id won't be null 
+                    if (localAgentDb.InstrumentRegistrationDal.Get()?.DeviceId == null)
+                    {
+                        Log.AppendToLog(
+                            $@"isAgentRegistered : false :  Old installation, Non-registered device - Do not pop up eula");
+                        isAgentRegistered = false;
+                    } else if (eulaAccepted != null && eulaAccepted == "True")
+                    {
+                        Log.AppendToLog(
+                            $@"isEulaAccepted : true : Old installation, Eula already accepted - Do not pop up eula");
+                        isAgentRegistered = false;
+                    }
+
+                    // Skipped when an exception is thrown above, so the connection stays open in
+                    // that case.
+                    localAgentDb?.CloseSqlConnection();
+                }
+
+                Log.AppendToLog(string.Format("Logging isAgentRegistered : {0} ", isAgentRegistered));
+            }
+            catch (Exception ex)
+            {
+                Log.AppendToLog($@"Exception on isAgentRegistered : {ex.Message} ");
+                resultError = ex.Message;
+            }
+            return (isAgentRegistered, resultError);
+        }
+
+        /// <summary>
+        /// For versions below 1.5 sets AutoUpgradeIsEnabled to false and deletes the AgentServiceUpgradePerformed entry
+        /// </summary>
+        /// <returns></returns>
+        public (bool, string) UpdateEulaDeclined()
+        {
+            try
+            {
+                // Update DB eula values
+                var localAgentDb = new LocalAgentDbModule();
+                localAgentDb?.InitializeInstance();
+
+                var currentVersion = localAgentDb.EulaAcceptanceDal
+                    .GetByKey(InstallerEulaConstants.SentIsInstalledEvent).Value;
+                // A missing SentIsInstalledEvent row gives a null Value and the Version
+                // constructor throws. A value like "1" with no minor part also throws. Either way
+                // the method returns false.
+                var version = new Version(currentVersion);
+                Log.AppendToLog($@"UpdateEulaDeclined  currentVersion:{currentVersion}");
+
+                // For old customers don't show Eula pop up -> Upgrade to latest -> decline eula -> we need auto upgrade = false
+                if (version < new Version("1.5"))
+                {
+                    // Load returns null when no "app" row exists, and the next line then throws.
+                    var instSettings = localAgentDb.EulaSettingsDal.Load();
+                    instSettings.AutoUpgradeIsEnabled = false;
+                    localAgentDb.EulaSettingsDal.Save(instSettings);
+
+                    // Removing this row clears the upgrade-performed marker after auto upgrade has
+                    // been turned off.
+                    localAgentDb.EulaAcceptanceDal.DeleteRowEntry(InstallerEulaConstants.AgentServiceUpgradePerformed);
+
+                    Log.AppendToLog(string.Format("UpdateEulaDeclined : Updated  AutoUpgradeIsEnabled to :{0}",
+                        instSettings.AutoUpgradeIsEnabled));
+                }
+
+                localAgentDb?.CloseSqlConnection();
+                return (true, null);
+            }
+            catch (Exception ex)
+            {
+                Log.AppendToLog($@"Exception on UpdateEulaDeclined : {ex.Message} ");
+                return (false, $@"Exception Updating Eula Declined by User to DB {ex.Message}");
+            }
+        }
+    }
+}
