@@ -14,8 +14,8 @@ namespace Agent.LocalDalAccess
         public const string SentIsInstalledEvent = "SentIsInstalledEvent";
 
         /// <summary>
-        /// Set by the UpdateEulaManager constructor and only logged. File names are chosen from
-        /// AgentServiceConfiguration.SysadexEnvironment instead.
+        /// Set by the UpdateEulaManager constructor, which also hands it on to
+        /// AgentServiceConfiguration.SysadexEnvironment, the value that chooses the database file.
         /// </summary>
         public static string SysadexEnvironment;
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Agent.LocalDalAccess.Logger;
+using Brimerel.Agent.Service.Model.General;
 using Brimerel.Agent.Service.Model.Util;
 
 
@@ -24,6 +25,7 @@ namespace Agent.LocalDalAccess
             // and does not create it.
             Log.CreateLogFolder($@"{ICAgentPaths.CloudAgentLogPath()}\EulaDalLogs");
             InstallerEulaConstants.SysadexEnvironment = sysadexEnvironment;
+            AgentServiceConfiguration.SysadexEnvironment = sysadexEnvironment;
             Log.AppendToLog($@" Environment : {InstallerEulaConstants.SysadexEnvironment}");
         }
 
