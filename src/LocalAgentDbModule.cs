@@ -7,7 +7,8 @@ namespace Agent.LocalDalAccess
 {
     /// <summary>
     /// Owns one SQLite connection and the three DALs built on it. Call InitializeInstance before
-    /// using the DALs and CloseSqlConnection when done.
+    /// using the DALs, which throws when the database can't be opened, and CloseSqlConnection when
+    /// done.
     /// </summary>
     public interface ILocalAgentDbModule
     {
@@ -48,10 +49,9 @@ namespace Agent.LocalDalAccess
             // Set before the error check, so a failed open still resets the flag.
             _isDisposed = false;
 
-            // On failure the DAL properties keep their previous values, null for a new module, so
-            // callers that dereference them get a NullReferenceException.
+            // On failure the open error is thrown, so callers get it and not null DALs.
             if (SqlConnectionError != null)
-                return;
+                throw new InvalidOperationException(SqlConnectionError);
 
             // All three DALs share this one open connection, so closing it invalidates all of
             // them.

@@ -38,6 +38,7 @@ namespace Agent.LocalDalAccess
             // returns true, which means show the EULA.
             bool isAgentRegistered = true;
             string resultError = null;
+            ILocalAgentDbModule localAgentDb = null;
             try
             {
                 // Checked first so the connection open does not create an empty database.
@@ -49,9 +50,9 @@ namespace Agent.LocalDalAccess
                 }
                 else
                 {
-                    ILocalAgentDbModule localAgentDb = new LocalAgentDbModule();
-                    // If the open failed, the DAL properties are null and the next line throws.
-                    // The catch then returns true together with the error.
+                    localAgentDb = new LocalAgentDbModule();
+                    // If the open failed, this throws, and the catch returns true together with
+                    // the error.
                     localAgentDb?.InitializeInstance();
 
                     var eulaAccepted = localAgentDb.EulaAcceptanceDal.GetByKey(InstallerEulaConstants.EulaAccepted).Value;
@@ -70,8 +71,6 @@ namespace Agent.LocalDalAccess
                         isAgentRegistered = false;
                     }
 
-                    // Skipped when an exception is thrown above, so the connection stays open in
-                    // that case.
                     localAgentDb?.CloseSqlConnection();
                 }
 
@@ -81,6 +80,7 @@ namespace Agent.LocalDalAccess
             {
                 Log.AppendToLog($@"Exception on isAgentRegistered : {ex.Message} ");
                 resultError = ex.Message;
+                localAgentDb?.CloseSqlConnection();
             }
             return (isAgentRegistered, resultError);
         }
@@ -91,10 +91,11 @@ namespace Agent.LocalDalAccess
         /// <returns></returns>
         public (bool, string) UpdateEulaDeclined()
         {
+            LocalAgentDbModule localAgentDb = null;
             try
             {
                 // Update DB eula values
-                var localAgentDb = new LocalAgentDbModule();
+                localAgentDb = new LocalAgentDbModule();
                 localAgentDb?.InitializeInstance();
 
                 var currentVersion = localAgentDb.EulaAcceptanceDal
@@ -127,6 +128,7 @@ namespace Agent.LocalDalAccess
             catch (Exception ex)
             {
                 Log.AppendToLog($@"Exception on UpdateEulaDeclined : {ex.Message} ");
+                localAgentDb?.CloseSqlConnection();
                 return (false, $@"Exception Updating Eula Declined by User to DB {ex.Message}");
             }
         }

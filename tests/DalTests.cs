@@ -107,7 +107,7 @@ namespace Agent.LocalDalAccess.Tests
         }
 
         [Fact]
-        public void LocalAgentDbModule_CloseDropsTheDals_AndAFailedOpenLeavesThemNull()
+        public void LocalAgentDbModule_CloseDropsTheDals_AndAFailedOpenThrowsAndLeavesThemNull()
         {
             using (new SettingsDb())
             {
@@ -121,7 +121,7 @@ namespace Agent.LocalDalAccess.Tests
 
                 AgentServiceConfiguration.SysadexEnvironment = "QA";
                 var failed = new LocalAgentDbModule();
-                failed.InitializeInstance();
+                Assert.Throws<InvalidOperationException>(() => failed.InitializeInstance());
                 Assert.Null(failed.EulaAcceptanceDal);
                 Assert.Null(failed.EulaSettingsDal);
                 Assert.Null(failed.InstrumentRegistrationDal);

@@ -74,5 +74,15 @@ namespace Agent.LocalDalAccess.Tests
                 Assert.StartsWith("Exception Updating Eula Declined by User to DB", error);
             }
         }
+
+        [Fact]
+        public void UpdateEulaDeclined_WhenTheDatabaseCannotOpen_FailsWithTheOpenError()
+        {
+            // No file name is known for "QA", so the settings folder itself is opened.
+            var (done, error) = new UpdateEulaManager("QA").UpdateEulaDeclined();
+
+            Assert.False(done);
+            Assert.Contains(InstallerEulaConstants.SqlConnectionException, error);
+        }
     }
 }
