@@ -29,7 +29,7 @@ namespace Agent.LocalDalAccess
         /// </summary>
         private string SqlConnectionError;
 
-        private bool _isDisposed = new bool();
+        private bool _isDisposed;
 
         private readonly ISqLiteConnModule sqLiteConn = new SqLiteConnModule();
 
@@ -79,7 +79,7 @@ namespace Agent.LocalDalAccess
                     InstrumentRegistrationDal = null;
                     // The DALs are dropped first so nothing keeps using the connection after
                     // Close.
-                    SQLiteConnection?.Close();
+                    SQLiteConnection.Close();
                     Log.AppendToLog("Closed Sql Connection Object");
                 }
             }

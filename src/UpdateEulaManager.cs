@@ -53,7 +53,7 @@ namespace Agent.LocalDalAccess
                     localAgentDb = new LocalAgentDbModule();
                     // If the open failed, this throws, and the catch returns true together with
                     // the error.
-                    localAgentDb?.InitializeInstance();
+                    localAgentDb.InitializeInstance();
 
                     var eulaAccepted = localAgentDb.EulaAcceptanceDal.GetByKey(InstallerEulaConstants.EulaAccepted).Value;
                     Log.AppendToLog($@"Current Eula Value from Db isEulaAccepted : {eulaAccepted} ");
@@ -71,7 +71,7 @@ namespace Agent.LocalDalAccess
                         isAgentRegistered = false;
                     }
 
-                    localAgentDb?.CloseSqlConnection();
+                    localAgentDb.CloseSqlConnection();
                 }
 
                 Log.AppendToLog(string.Format("Logging isAgentRegistered : {0} ", isAgentRegistered));
@@ -96,7 +96,7 @@ namespace Agent.LocalDalAccess
             {
                 // Update DB eula values
                 localAgentDb = new LocalAgentDbModule();
-                localAgentDb?.InitializeInstance();
+                localAgentDb.InitializeInstance();
 
                 var currentVersion = localAgentDb.EulaAcceptanceDal
                     .GetByKey(InstallerEulaConstants.SentIsInstalledEvent).Value;
@@ -122,7 +122,7 @@ namespace Agent.LocalDalAccess
                         instSettings.AutoUpgradeIsEnabled));
                 }
 
-                localAgentDb?.CloseSqlConnection();
+                localAgentDb.CloseSqlConnection();
                 return (true, null);
             }
             catch (Exception ex)
