@@ -9,7 +9,7 @@ namespace Agent.LocalDalAccess
 {
     public interface ISqLiteConnModule
     {
-        (SQLiteConnection Item1, string Item2) CreateSQLiteConnection();
+        (SQLiteConnection, string) CreateSQLiteConnection();
     }
 
     /// <summary>
@@ -63,7 +63,7 @@ namespace Agent.LocalDalAccess
         /// <summary>
         /// Creates and opens a SQLite connection Object
         /// </summary>
-        public (SQLiteConnection Item1, string Item2) CreateSQLiteConnection()
+        public (SQLiteConnection, string) CreateSQLiteConnection()
         {
             try
             {

@@ -9,8 +9,8 @@ namespace Agent.LocalDalAccess
 {
     public interface IUpdateEulaManager
     {
-        (bool Item1, string Item2) GetIsAgentRegistered();
-        (bool Item1, string Item2) UpdateEulaDeclined();
+        (bool, string) GetIsAgentRegistered();
+        (bool, string) UpdateEulaDeclined();
     }
 
     public class UpdateEulaManager : IUpdateEulaManager
