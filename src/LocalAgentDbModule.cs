@@ -31,7 +31,7 @@ namespace Agent.LocalDalAccess
 
         private bool _isDisposed;
 
-        private readonly ISqLiteConnModule sqLiteConn = new SqLiteConnModule();
+        private readonly ISqLiteConnModule sqLiteConnModule = new SqLiteConnModule();
 
         public ILocalEulaAcceptanceDal EulaAcceptanceDal { get; set; }
 
@@ -44,7 +44,7 @@ namespace Agent.LocalDalAccess
         /// </summary>
         public void InitializeInstance()
         {
-            (SQLiteConnection, SqlConnectionError) = sqLiteConn.CreateSQLiteConnection();
+            (SQLiteConnection, SqlConnectionError) = sqLiteConnModule.CreateSQLiteConnection();
            
             // Set before the error check, so a failed open still resets the flag.
             _isDisposed = false;
